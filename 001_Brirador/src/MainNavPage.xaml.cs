@@ -1,14 +1,10 @@
 using System;
 using Plugin.DeviceInfo;
-using Brirador.Services;
-using Brirador.Models;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Newtonsoft.Json;
 using Plugin.FirebasePushNotification;
 using Xamarin.Forms.PlatformConfiguration;
-using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
-using Brirador.Interfaces;
 using Xamarin.Essentials;
 using WebView = Xamarin.Forms.WebView;
 

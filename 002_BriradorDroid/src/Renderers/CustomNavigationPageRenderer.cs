@@ -2,7 +2,7 @@ using AndroidX.AppCompat.Widget;
 using Android.Content;
 using Xamarin.Forms.Platform.Android;
 using Xamarin.Forms;
-using Brirador.Renderers;
+using Brirador;
 using Xamarin.Forms.Platform.Android.AppCompat;
 using Brirador.Droid.Renderers;
 
