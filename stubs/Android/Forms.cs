@@ -27,11 +27,11 @@ namespace Xamarin.Forms
             initialized = true;
             Device.PlatformServices = new PlatformServices { Folder = Path.Combine(activity.FilesDir, "isolated") };
             DependencyService.Register<ISystemResourcesProvider, SystemResourcesProvider>();
-            // The alert dialog: the phone shows it and the user answers with its accept button.
+            // The alert dialog: the phone shows it and the user taps its first button.
             MessagingCenter.Subscribe<Page, AlertArguments>(typeof(Forms), Page.AlertSignalName, (page, alert) =>
             {
-                Host.Shown.Add($"alert: {alert.Title}: {alert.Message} [{alert.Accept}]");
-                alert.SetResult(true);
+                Host.Shown.Add($"alert: {alert.Title}: {alert.Message} [{alert.Accept ?? alert.Cancel}]");
+                alert.SetResult(alert.Accept != null);
             });
         }
 

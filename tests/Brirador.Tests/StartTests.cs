@@ -1,12 +1,9 @@
 using System.IO;
-using System.Linq;
-using Android.App;
-using Android.Content;
 using Android.Views;
 using AndroidX.AppCompat.Widget;
 using Brirador;
-using Brirador.Droid;
 using Brirador.Droid.Renderers;
+using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xunit;
 
@@ -15,32 +12,31 @@ using Xunit;
 
 public class StartTests
 {
-    static readonly RentalApi Api = new RentalApi("http://127.0.0.1:0");
-
-    static Activity Launch()
-    {
-        App.apiurl = Api.Url;
-        Activity activity = null;
-        Host.Run(() => activity = Host.Launch(typeof(MainActivity).Assembly, Directory.CreateTempSubdirectory().FullName, new Intent()));
-        return activity;
-    }
-
     [Fact]
     public void MainActivityShowsMainPageWithItsFourButtons()
     {
-        Launch();
+        var screen = TestPhone.Launch();
 
-        var navigation = Assert.IsAssignableFrom<NavigationPage>(Application.Current.MainPage);
-        var page = Assert.IsType<MainPage>(navigation.CurrentPage);
-        var buttons = ((IElementController)page).LogicalChildren.Single().LogicalChildren.OfType<StackLayout>()
-            .SelectMany(stack => stack.Children).OfType<StackLayout>().SelectMany(stack => stack.Children).OfType<Button>();
-        Assert.Equal(new[] { "會員登入", "管理登入", "優惠加入", "最新優惠" }, buttons.Select(button => button.Text));
+        Assert.IsAssignableFrom<NavigationPage>(screen.Root);
+        Assert.IsType<MainPage>(screen.Top);
+        Assert.Contains("button: 會員登入\n  button: 管理登入\n  button: 優惠加入\n  button: 最新優惠", screen.Show().Replace("\r", ""));
+    }
+
+    [Fact]
+    public void StartShowsTheSavedAccountsLogoOrTheNoNetworkAlert()
+    {
+        var folder = Directory.CreateTempSubdirectory().FullName;
+        TestPhone.Launch(folder);
+        Preferences.Set("id", "es002");
+
+        Assert.Contains("image: https://hq.rental-portal.example/images/app_png/es002.png", TestPhone.Launch(folder).Show());
+        Assert.Contains("alert: 錯誤: 目前無網際網路可使用,APP將無法正常運作! [確定]", TestPhone.Launch(folder, NetworkAccess.None).Show());
     }
 
     [Fact]
     public void RendererLaysEveryChildButTheToolbarOverTheWholeArea()
     {
-        var activity = Launch();
+        var activity = TestPhone.Launch().Activity;
         var page = new CustomNavigationPage(new ContentPage());
         var renderer = new CustomNavigationPageRenderer(activity) { Element = page };
         var toolbar = new Toolbar(activity);
