@@ -41,7 +41,7 @@ namespace Brirador
             // MainPage is assigned before push setup starts, so the page exists even if token
             // registration is slow or fails; the returned task is not awaited, so OnStart returns
             // at once.
-            MainPage = new NavigationPage(new MainPage(0));
+            MainPage = new CustomNavigationPage(new MainPage(0));
             
             initFirebaseAsync();
             

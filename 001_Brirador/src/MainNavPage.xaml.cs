@@ -103,7 +103,7 @@ namespace Brirador
             {
                 getlogout = true;
                 App.key = "";
-                Xamarin.Forms.Application.Current.MainPage = new NavigationPage(new MainPage(1));
+                Xamarin.Forms.Application.Current.MainPage = new CustomNavigationPage(new MainPage(1));
                 e.Cancel = true;
             }
             if (Xamarin.Essentials.DeviceInfo.Platform == Xamarin.Essentials.DevicePlatform.Android)

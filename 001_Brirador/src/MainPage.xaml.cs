@@ -32,7 +32,7 @@ namespace Brirador
                 //取得目前的登入設定
                 App.account = Preferences.Get("id", "");
                 App.username = Preferences.Get("user", "");
-                App.password = Preferences.Get("pass", "");
+                App.password = SecureStorage.GetAsync("pass").Result ?? Preferences.Get("pass", "");
                 App.deviceType = "";
                 App.deviceID = Preferences.Get("deviceID", "");
 

@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using Brirador;
@@ -42,6 +43,24 @@ public class LoginTests
         Assert.IsType<MainNavPage>(screen.Top);
         Assert.Equal("M3001", (string)KeyOf(screen.WebUrl, App.webviewurl_house)["userNo"]);
         Assert.Equal("house789", SecureStorage.GetAsync("pass").Result);
+    }
+
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void RestartLogsInWithTheSavedCredentials(bool member)
+    {
+        var folder = Directory.CreateTempSubdirectory().FullName;
+        var first = TestPhone.Launch(folder);
+        var expected = member ? first.LogInAsMember().WebUrl : first.LogInAsAdmin().WebUrl;
+        App.key = App.userNo = "";
+
+        var screen = TestPhone.Launch(folder);
+
+        Assert.IsType<MainNavPage>(screen.Top);
+        var key = KeyOf(screen.WebUrl, member ? App.webviewurl_house : App.webviewurl);
+        Assert.Equal(member ? "M3001" : "U1001", (string)key["userNo"]);
+        Assert.NotEqual((string)KeyOf(expected, member ? App.webviewurl_house : App.webviewurl)["checkCode"], (string)key["checkCode"]);
     }
 
     [Fact]

@@ -17,7 +17,7 @@ public class StartTests
     {
         var screen = TestPhone.Launch();
 
-        Assert.IsAssignableFrom<NavigationPage>(screen.Root);
+        Assert.IsType<CustomNavigationPage>(screen.Root);
         Assert.IsType<MainPage>(screen.Top);
         Assert.Contains("button: 會員登入\n  button: 管理登入\n  button: 優惠加入\n  button: 最新優惠", screen.Show().Replace("\r", ""));
     }

@@ -50,6 +50,7 @@ public class WebScreenTests
 
         screen.Navigate("https://es.rental.example/login.aspx");
 
+        Assert.IsType<CustomNavigationPage>(screen.Root);
         Assert.IsType<MainPage>(screen.Top);
         Assert.Equal("", App.key);
     }
