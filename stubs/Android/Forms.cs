@@ -131,8 +131,8 @@ namespace Xamarin.Forms.Platform.Android.AppCompat
         // The toolbar across the top, 56 units high; the pages under it.
         protected override void OnLayout(bool changed, int l, int t, int r, int b)
         {
-            int bar = 56 * 2;
-            ((IPageController)Element).ContainerArea = new Rectangle(0, 56, (r - l) / 2.0, (b - t - bar) / 2.0);
+            int bar = (int)(56 / Context.FromPixels(1));
+            ((IPageController)Element).ContainerArea = new Rectangle(0, 56, Context.FromPixels(r - l), Context.FromPixels(b - t - bar));
             for (int i = 0; i < ChildCount; i++)
             {
                 var child = GetChildAt(i);

@@ -28,15 +28,13 @@ public class Screen
 
     public Page Top => Root is NavigationPage navigation ? navigation.CurrentPage : Root;
 
-    public string WebUrl => Elements(Top).OfType<WebView>().Select(view => webViews.GetValue(view, Attach).Url).FirstOrDefault();
+    public string WebUrl => Elements(Top).OfType<WebView>().Select(view => History(view).Url).FirstOrDefault();
 
     public void Tap(string name) => Do(() =>
     {
         var view = Elements(Top).OfType<View>().First(v => NameOf(v) == name);
-        if (view is Button button)
+        if (view is IButtonController button)
             button.SendClicked();
-        else if (view is ImageButton imageButton)
-            imageButton.SendClicked();
         else
             view.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(view);
     });
@@ -45,7 +43,7 @@ public class Screen
         Do(() => Elements(Top).OfType<Entry>().First(entry => entry.Placeholder == placeholder).Text = text);
 
     // A link followed in the web view on top.
-    public void Navigate(string url) => Do(() => webViews.GetValue(Elements(Top).OfType<WebView>().First(), Attach).Open(url));
+    public void Navigate(string url) => Do(() => History(Elements(Top).OfType<WebView>().First()).Open(url));
 
     // A push notification tapped: Android hands its intent to the running activity.
     public void Notify(string url) => Do(() => Host.Deliver(Activity, new Intent().PutExtra("url", url)));
@@ -67,7 +65,7 @@ public class Screen
                 Image image => "image: " + NameOf(image),
                 Entry entry => $"entry {entry.Placeholder}: " + (entry.IsPassword ? new string('*', entry.Text?.Length ?? 0) : entry.Text),
                 Label label => (label.GestureRecognizers.Count > 0 ? "link: " : "text: ") + label.Text,
-                WebView view => "web: " + webViews.GetValue(view, Attach).Url,
+                WebView view => "web: " + History(view).Url,
                 _ => null
             };
             if (line != null)
@@ -103,12 +101,12 @@ public class Screen
             {
                 Root.IsPlatformEnabled = shown.IsPlatformEnabled = true;
                 foreach (var view in Elements(shown).OfType<WebView>())
-                    webViews.GetValue(view, Attach);
+                    History(view);
             });
         }
     }
 
-    static WebHistory Attach(WebView view) => new WebHistory(view);
+    WebHistory History(WebView view) => webViews.GetValue(view, attached => new WebHistory(attached));
 
     class WebHistory
     {

@@ -58,9 +58,10 @@ public class LoginTests
         var screen = TestPhone.Launch(folder);
 
         Assert.IsType<MainNavPage>(screen.Top);
-        var key = KeyOf(screen.WebUrl, member ? App.webviewurl_house : App.webviewurl);
+        var start = member ? App.webviewurl_house : App.webviewurl;
+        var key = KeyOf(screen.WebUrl, start);
         Assert.Equal(member ? "M3001" : "U1001", (string)key["userNo"]);
-        Assert.NotEqual((string)KeyOf(expected, member ? App.webviewurl_house : App.webviewurl)["checkCode"], (string)key["checkCode"]);
+        Assert.NotEqual((string)KeyOf(expected, start)["checkCode"], (string)key["checkCode"]);
     }
 
     [Fact]
