@@ -90,20 +90,23 @@ public class Screen
 
     static string ImageName(ImageSource source) => source is FileImageSource file ? file.File : (source as UriImageSource)?.Uri.ToString();
 
-    // Runs the action on the main thread, then shows the page on top as Android would, until it stays.
+    // Runs the action on the main thread and shows the page on top as Android would, before the work
+    // the action left there (an alert waits for its page to be shown), until the page on top stays.
     void Do(Action action)
     {
-        Host.Run(action);
-        for (Page shown = null; shown != Top;)
+        Page shown = null;
+        do
         {
-            shown = Top;
             Host.Run(() =>
             {
+                action?.Invoke();
+                action = null;
+                shown = Top;
                 Root.IsPlatformEnabled = shown.IsPlatformEnabled = true;
                 foreach (var view in Elements(shown).OfType<WebView>())
                     History(view);
             });
-        }
+        } while (shown != Top);
     }
 
     WebHistory History(WebView view) => webViews.GetValue(view, attached => new WebHistory(attached));
