@@ -143,44 +143,51 @@ namespace Brirador
             }
 
             var content = new StringContent(json, System.Text.Encoding.UTF8, "application/json");
-            HttpResponseMessage response = await App.client.PostAsync(App.apiurl + "login", content);
-            if (response.IsSuccessStatusCode)
+            try
             {
-                string reply = await response.Content.ReadAsStringAsync();
-                reply = reply.Trim();
-                // Only a reply that looks like a JSON object is parsed. Any other successful reply
-                // is ignored with no message shown.
-                if (reply.StartsWith("{") && reply.EndsWith("}"))
+                HttpResponseMessage response = await App.client.PostAsync(App.apiurl + "login", content);
+                if (response.IsSuccessStatusCode)
                 {
-                    JObject jsonObject = JObject.Parse(reply);
-                    if (jsonObject.ContainsKey("loginResult"))
+                    string reply = await response.Content.ReadAsStringAsync();
+                    reply = reply.Trim();
+                    // Only a reply that looks like a JSON object is parsed. Any other successful reply
+                    // is ignored with no message shown.
+                    if (reply.StartsWith("{") && reply.EndsWith("}"))
                     {
-                        JObject item = jsonObject["loginResult"] as JObject;
-
-                        // Only "ok" and "fail" are handled. Any other status, or a missing one,
-                        // produces no feedback.
-                        if (item.ContainsKey("status") && item["status"].ToString().Equals("ok"))
+                        JObject jsonObject = JObject.Parse(reply);
+                        if (jsonObject.ContainsKey("loginResult"))
                         {
-                            App.key = item["checkCode"].ToString();
-                            App.userNo = item["userNo"].ToString();
-                            App._MainNavPage = new MainNavPage();
-                            // The navigation page replaces MainPage before loadURL runs, so the
-                            // login page is no longer on the stack.
-                            App.Current.MainPage = new NavigationPage(App._MainNavPage);
-                            App._MainNavPage.loadURL();
-                        }
-                        else if (item.ContainsKey("status") && item["status"].ToString().Equals("fail"))
-                        {
-                            await DisplayAlert("錯誤", item["msg"].ToString(), "確定");
-                        }
+                            JObject item = jsonObject["loginResult"] as JObject;
 
+                            // Only "ok" and "fail" are handled. Any other status, or a missing one,
+                            // produces no feedback.
+                            if (item.ContainsKey("status") && item["status"].ToString().Equals("ok"))
+                            {
+                                App.key = item["checkCode"].ToString();
+                                App.userNo = item["userNo"].ToString();
+                                App._MainNavPage = new MainNavPage();
+                                // The navigation page replaces MainPage before loadURL runs, so the
+                                // login page is no longer on the stack.
+                                App.Current.MainPage = new NavigationPage(App._MainNavPage);
+                                App._MainNavPage.loadURL();
+                            }
+                            else if (item.ContainsKey("status") && item["status"].ToString().Equals("fail"))
+                            {
+                                await DisplayAlert("錯誤", item["msg"].ToString(), "確定");
+                            }
+
+                        }
                     }
-                }
 
+                }
+                else
+                {
+                    await DisplayAlert("錯誤", "回應:"+ response.StatusCode.ToString(), "OK");
+                }
             }
-            else
+            catch (Exception ex)
             {
-                await DisplayAlert("錯誤", "回應:"+ response.StatusCode.ToString(), "OK");
+                await DisplayAlert("錯誤", ex.Message, "確定");
             }
         }
 

@@ -104,7 +104,7 @@ namespace Brirador
 
                         _MainNavPage.showUrl(url);
                     }
-                    else if (p.Data.ContainsKey("url") && p.Data.ContainsKey("title"))
+                    else if (p.Data.ContainsKey("title"))
                     {
                         string url = "https://es.rentalsite.example";
 

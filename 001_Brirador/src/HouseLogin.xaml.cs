@@ -157,44 +157,51 @@ namespace Brirador
             }
 
             var content = new StringContent(json, Encoding.UTF8, "application/json");
-            HttpResponseMessage response = await App.client.PostAsync(App.apiurl + "member_login", content);
-            string result_content = "";
-            //接收沒有錯誤資訊
-            if (response.IsSuccessStatusCode)
+            try
             {
-                //檢驗接收到的內容
-                result_content = await response.Content.ReadAsStringAsync();
-                result_content = result_content.Trim();
-
-                //確認為Json格式的文字
-                if (result_content.StartsWith("{") && result_content.EndsWith("}"))
+                HttpResponseMessage response = await App.client.PostAsync(App.apiurl + "member_login", content);
+                string result_content = "";
+                //接收沒有錯誤資訊
+                if (response.IsSuccessStatusCode)
                 {
-                    JObject obj = JObject.Parse(result_content);
-                    if (obj.ContainsKey("member_loginResult"))
+                    //檢驗接收到的內容
+                    result_content = await response.Content.ReadAsStringAsync();
+                    result_content = result_content.Trim();
+
+                    //確認為Json格式的文字
+                    if (result_content.StartsWith("{") && result_content.EndsWith("}"))
                     {
-                        JObject login_result = obj["member_loginResult"] as JObject;
-
-                        if (login_result.ContainsKey("status") && login_result["status"].ToString().Equals("ok"))
+                        JObject obj = JObject.Parse(result_content);
+                        if (obj.ContainsKey("member_loginResult"))
                         {
-                            App.key = login_result["checkCode"].ToString();
-                            App.userNo = login_result["memberNo"].ToString();
+                            JObject login_result = obj["member_loginResult"] as JObject;
 
-                            // Replacing MainPage drops this login page from the stack, so Back
-                            // does not return to it.
-                            App._MainNavPage = new MainNavPage();
-                            Application.Current.MainPage = new NavigationPage(App._MainNavPage);
-                            App._MainNavPage.loadURL();
-                        }
-                        else if (login_result.ContainsKey("status") && login_result["status"].ToString().Equals("fail"))
-                        {
-                            await DisplayAlert("錯誤", login_result["msg"].ToString(), "確定");
+                            if (login_result.ContainsKey("status") && login_result["status"].ToString().Equals("ok"))
+                            {
+                                App.key = login_result["checkCode"].ToString();
+                                App.userNo = login_result["memberNo"].ToString();
+
+                                // Replacing MainPage drops this login page from the stack, so Back
+                                // does not return to it.
+                                App._MainNavPage = new MainNavPage();
+                                Application.Current.MainPage = new NavigationPage(App._MainNavPage);
+                                App._MainNavPage.loadURL();
+                            }
+                            else if (login_result.ContainsKey("status") && login_result["status"].ToString().Equals("fail"))
+                            {
+                                await DisplayAlert("錯誤", login_result["msg"].ToString(), "確定");
+                            }
                         }
                     }
                 }
+                else
+                {
+                    await DisplayAlert("錯誤", "回應:" + response.StatusCode.ToString(), "OK");
+                }
             }
-            else
+            catch (Exception ex)
             {
-                await DisplayAlert("錯誤", "回應:" + response.StatusCode.ToString(), "OK");
+                await DisplayAlert("錯誤", ex.Message, "確定");
             }
         }
 

@@ -97,7 +97,7 @@ namespace Brirador
             webView_nav.Eval($"window.scrollTo(0, 0)");
         }
 
-        private void WebView_nav_Navigating(object sender, WebNavigatingEventArgs e)
+        private async void WebView_nav_Navigating(object sender, WebNavigatingEventArgs e)
         {
             if (e.Url.Equals("https://es.rental.example/login.aspx") && !getlogout)
             {
@@ -110,15 +110,15 @@ namespace Brirador
             {
                 if (e.Url.StartsWith("https://lin.ee") || e.Url.StartsWith("http://line") || e.Url.StartsWith("https://line"))
                 {
+                    e.Cancel = true;
                     try
                     {
-                        Browser.OpenAsync(new Uri(e.Url));
+                        await Browser.OpenAsync(new Uri(e.Url));
                     }
                     catch (Exception)
                     {
                         DisplayAlert("警告", "無可用的APP,無法開啟連結!", "確定");
                     }
-                    e.Cancel = true;
                 }
             }
         }

@@ -56,12 +56,15 @@ namespace Brirador
                 if (App.account != "" && App.username != "" && App.password != "" && logintype != 1)
                 {
                     //LOGO 圖檔網址
-                    App.logo_url = LoadIconURL(App.account).Result;
-                    if (App.logo_url != "")
+                    Device.BeginInvokeOnMainThread(async () =>
                     {
-                        logo_url.Source = App.logo_url;
+                        App.logo_url = await LoadIconURL(App.account);
+                        if (App.logo_url != "")
+                        {
+                            logo_url.Source = App.logo_url;
 
-                    }
+                        }
+                    });
 
                     //私房密碼登入身分識別				
                     App.identity = 0;
@@ -77,12 +80,15 @@ namespace Brirador
                 else
                 {
                     //LOGO 圖檔網址
-                    App.logo_url = LoadIconURL(App.account).Result;
-                    if (App.logo_url != "")
+                    Device.BeginInvokeOnMainThread(async () =>
                     {
-                        logo_url.Source = App.logo_url;
+                        App.logo_url = await LoadIconURL(App.account);
+                        if (App.logo_url != "")
+                        {
+                            logo_url.Source = App.logo_url;
 
-                    }
+                        }
+                    });
                 }
             }
 
@@ -152,66 +158,73 @@ namespace Brirador
             }
 
 
-            HttpResponseMessage response = await App.client.PostAsync(endpoint, content);
-
-            if (response.IsSuccessStatusCode)
+            try
             {
-                string result = await response.Content.ReadAsStringAsync();
-                //有的因為客戶端和Server不同系統的原因，JSON會有LF或CRLF的問題隱藏在一些文字前面，matching前先先Trim()
-                result = result.Trim();
+                HttpResponseMessage response = await App.client.PostAsync(endpoint, content);
 
-                if (result.StartsWith("{") && result.EndsWith("}"))
+                if (response.IsSuccessStatusCode)
                 {
-                    JObject json_object = JObject.Parse(result);
-                    if (json_object.ContainsKey("loginResult"))
+                    string result = await response.Content.ReadAsStringAsync();
+                    //有的因為客戶端和Server不同系統的原因，JSON會有LF或CRLF的問題隱藏在一些文字前面，matching前先先Trim()
+                    result = result.Trim();
+
+                    if (result.StartsWith("{") && result.EndsWith("}"))
                     {
-                        JObject loginResult = json_object["loginResult"] as JObject;
-                        if (loginResult.ContainsKey("status") && loginResult["status"].ToString().Equals("ok"))
+                        JObject json_object = JObject.Parse(result);
+                        if (json_object.ContainsKey("loginResult"))
                         {
-                            App.key = loginResult["checkCode"].ToString();
-                            App.userNo = loginResult["userNo"].ToString();
-
-                            //跳到主頁面
-                            Device.BeginInvokeOnMainThread(() =>
+                            JObject loginResult = json_object["loginResult"] as JObject;
+                            if (loginResult.ContainsKey("status") && loginResult["status"].ToString().Equals("ok"))
                             {
-                                App._MainNavPage = new MainNavPage();
-                                Xamarin.Forms.Application.Current.MainPage = new NavigationPage(App._MainNavPage);
+                                App.key = loginResult["checkCode"].ToString();
+                                App.userNo = loginResult["userNo"].ToString();
 
-                                App._MainNavPage.loadURL();
-                            });
-                        }
-                        else if (loginResult.ContainsKey("status") && loginResult["status"].ToString().Equals("fail"))
-                        {
-                            await DisplayAlert("錯誤", loginResult["msg"].ToString(), "確定");
-                        }
-                    }
-                    else if (json_object.ContainsKey("member_loginResult"))
-                    {
-                        JObject member_loginResult = json_object["member_loginResult"] as JObject;
-                        if (member_loginResult.ContainsKey("status") && member_loginResult["status"].ToString().Equals("ok"))
-                        {
-                            App.key = member_loginResult["checkCode"].ToString();
-                            App.userNo = member_loginResult["memberNo"].ToString();
+                                //跳到主頁面
+                                Device.BeginInvokeOnMainThread(() =>
+                                {
+                                    App._MainNavPage = new MainNavPage();
+                                    Xamarin.Forms.Application.Current.MainPage = new NavigationPage(App._MainNavPage);
 
-                            //跳到主頁面
-                            Device.BeginInvokeOnMainThread(() =>
+                                    App._MainNavPage.loadURL();
+                                });
+                            }
+                            else if (loginResult.ContainsKey("status") && loginResult["status"].ToString().Equals("fail"))
                             {
-                                App._MainNavPage = new MainNavPage();
-                                Xamarin.Forms.Application.Current.MainPage = new NavigationPage(App._MainNavPage);
-
-                                App._MainNavPage.loadURL();
-                            });
+                                await DisplayAlert("錯誤", loginResult["msg"].ToString(), "確定");
+                            }
                         }
-                        else if (member_loginResult.ContainsKey("status") && member_loginResult["status"].ToString().Equals("fail"))
+                        else if (json_object.ContainsKey("member_loginResult"))
                         {
-                            await DisplayAlert("錯誤", member_loginResult["msg"].ToString(), "確定");
+                            JObject member_loginResult = json_object["member_loginResult"] as JObject;
+                            if (member_loginResult.ContainsKey("status") && member_loginResult["status"].ToString().Equals("ok"))
+                            {
+                                App.key = member_loginResult["checkCode"].ToString();
+                                App.userNo = member_loginResult["memberNo"].ToString();
+
+                                //跳到主頁面
+                                Device.BeginInvokeOnMainThread(() =>
+                                {
+                                    App._MainNavPage = new MainNavPage();
+                                    Xamarin.Forms.Application.Current.MainPage = new NavigationPage(App._MainNavPage);
+
+                                    App._MainNavPage.loadURL();
+                                });
+                            }
+                            else if (member_loginResult.ContainsKey("status") && member_loginResult["status"].ToString().Equals("fail"))
+                            {
+                                await DisplayAlert("錯誤", member_loginResult["msg"].ToString(), "確定");
+                            }
                         }
                     }
                 }
+                else
+                {
+                    await DisplayAlert("錯誤", "回應:" + response.StatusCode.ToString(), "OK");
+                }
             }
-            else
+            catch (Exception ex)
             {
-                await DisplayAlert("錯誤", "回應:" + response.StatusCode.ToString(), "OK");
+                await DisplayAlert("錯誤", ex.Message, "確定");
             }
         }
 
@@ -241,21 +254,27 @@ namespace Brirador
 
             string endpoint = App.apiurl + "logo/" + App.account;
 
-            var response = await App.client.GetAsync(endpoint).ConfigureAwait(false);
-            if (response.IsSuccessStatusCode)
+            try
             {
-                string result = await response.Content.ReadAsStringAsync();
-                //有的因為客戶端和Server不同系統的原因，JSON會有LF或CRLF的問題隱藏在一些文字前面，matching前先先Trim()
-                result = result.Trim();
-
-                if (result.StartsWith("{") && result.EndsWith("}"))
+                var response = await App.client.GetAsync(endpoint).ConfigureAwait(false);
+                if (response.IsSuccessStatusCode)
                 {
-                    JObject json_object = JObject.Parse(result);
-                    if (json_object.ContainsKey("logoResult"))
+                    string result = await response.Content.ReadAsStringAsync();
+                    //有的因為客戶端和Server不同系統的原因，JSON會有LF或CRLF的問題隱藏在一些文字前面，matching前先先Trim()
+                    result = result.Trim();
+
+                    if (result.StartsWith("{") && result.EndsWith("}"))
                     {
-                        return json_object["logoResult"].ToString();
+                        JObject json_object = JObject.Parse(result);
+                        if (json_object.ContainsKey("logoResult"))
+                        {
+                            return json_object["logoResult"].ToString();
+                        }
                     }
                 }
+            }
+            catch (Exception)
+            {
             }
             return "";
         }

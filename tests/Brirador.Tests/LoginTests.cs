@@ -62,6 +62,10 @@ public class LoginTests
         var key = KeyOf(screen.WebUrl, start);
         Assert.Equal(member ? "M3001" : "U1001", (string)key["userNo"]);
         Assert.NotEqual((string)KeyOf(expected, start)["checkCode"], (string)key["checkCode"]);
+
+        screen = new Screen(TestPhone.Unreachable, folder);
+        Assert.IsType<MainPage>(screen.Top);
+        Assert.Contains("alert: 錯誤: ", screen.Show());
     }
 
     [Fact]
@@ -74,10 +78,16 @@ public class LoginTests
         App.apiurl = TestPhone.Api.Url + "missing/";
         screen.Tap("登入");
         Assert.Contains("alert: 錯誤: 回應:NotFound [OK]", screen.Show());
+        App.apiurl = TestPhone.Unreachable;
+        screen.Tap("登入");
+        Assert.Contains("alert: 錯誤: ", screen.Show());
 
         screen = TestPhone.Launch().LogInAsMember("wrong");
         Assert.IsType<HouseLogin>(screen.Top);
         Assert.Contains("alert: 錯誤: 帳號或密碼錯誤 [確定]", screen.Show());
+        App.apiurl = TestPhone.Unreachable;
+        screen.Tap("登入");
+        Assert.Contains("alert: 錯誤: ", screen.Show());
     }
 
     [Fact]

@@ -30,6 +30,7 @@ public class StartTests
         Preferences.Set("id", "es002");
 
         Assert.Contains("image: https://hq.rental-portal.example/images/app_png/es002.png", TestPhone.Launch(folder).Show());
+        Assert.Contains("image: https://hq.rental-portal.example/images/app_png/default.png", new Screen(TestPhone.Unreachable, folder).Show());
         Assert.Contains("alert: 錯誤: 目前無網際網路可使用,APP將無法正常運作! [確定]", TestPhone.Launch(folder, NetworkAccess.None).Show());
     }
 

@@ -7,6 +7,9 @@ static class TestPhone
 {
     public static readonly RentalApi Api = new RentalApi("http://127.0.0.1:0");
 
+    // A web API address on loopback where nothing answers: the server is unreachable.
+    public const string Unreachable = "http://127.0.0.1:1/api/app/Service.svc/json/";
+
     public static Screen Launch(string folder = null, NetworkAccess network = NetworkAccess.Internet)
     {
         Connectivity.Override = network;
