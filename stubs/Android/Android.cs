@@ -1,4 +1,4 @@
-// Stand-in for the Android host (Mono.Android and AndroidX): only the members that 002_BriradorDroid
+// Stand-in for the Android host (Mono.Android and AndroidX): only the members that BriradorDroid
 // and the other stand-ins call, and, in Host, what the phone's system does to the app.
 using System;
 using System.Collections.Concurrent;

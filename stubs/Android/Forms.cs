@@ -1,5 +1,5 @@
 // Stand-in for Xamarin.Forms' Android platform (Xamarin.Forms.Platform.Android): only what
-// 002_BriradorDroid calls, with the platform services that Xamarin.Forms.Core asks of it.
+// BriradorDroid calls, with the platform services that Xamarin.Forms.Core asks of it.
 using System;
 using System.IO;
 using System.Reflection;
