@@ -44,10 +44,10 @@ namespace Brirador
             // sent and stored.
             switch (Device.RuntimePlatform)
             {
-                case "Android":
+                case Device.Android:
                     deviceType = "G";
                     break;
-                case "iOS":
+                case Device.iOS:
                     deviceType = "A";
                     break;
             }

@@ -178,15 +178,7 @@ namespace Brirador
             // next token refresh or app start.
             try
             {
-                var response = await client.PostAsync(
-                    $""+apiurl+"tokenDelegate",
-                     content);
-
-                
-                var returnCode = response.IsSuccessStatusCode;
-
-                
-
+                await client.PostAsync(apiurl + "tokenDelegate", content);
             }
             catch (Exception)
             {

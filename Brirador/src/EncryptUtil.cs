@@ -59,11 +59,9 @@ namespace Brirador
                 aes.Key = Encoding.UTF8.GetBytes(key);
                 aes.IV = Encoding.UTF8.GetBytes(iv);
                 var decrypto = aes.CreateDecryptor();
-                byte[] secure = decrypto.TransformFinalBlock(bytesBuff, 0, bytesBuff.Length);
+                byte[] plain = decrypto.TransformFinalBlock(bytesBuff, 0, bytesBuff.Length);
 
-                string Save = Encoding.UTF8.GetString(secure);
-
-                return Save;
+                return Encoding.UTF8.GetString(plain);
             }
             catch (Exception ex)
             {

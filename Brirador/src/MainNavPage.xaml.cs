@@ -94,7 +94,7 @@ namespace Brirador
 
         private void btn_top_clicked(object sender, EventArgs args)
         {
-            webView_nav.Eval($"window.scrollTo(0, 0)");
+            webView_nav.Eval("window.scrollTo(0, 0)");
         }
 
         private async void WebView_nav_Navigating(object sender, WebNavigatingEventArgs e)
